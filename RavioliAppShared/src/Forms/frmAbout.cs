@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace Ravioli.AppShared.Forms
@@ -21,7 +22,8 @@ namespace Ravioli.AppShared.Forms
 		{
 			InitializeComponent();
 
-			lblProgram.Text = Application.ProductName + " v" + Application.ProductVersion;
+			AssemblyName program = Assembly.GetEntryAssembly().GetName();
+			lblProgram.Text = program.Name + " v" + program.Version.ToString(2);
 		}
 
 		/// <summary>
