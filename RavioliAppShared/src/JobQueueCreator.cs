@@ -113,7 +113,7 @@ namespace Ravioli.AppShared
 		{
 			string imageFormat = string.Empty;
 			if (parameters.ImageFormat.Length > 0) {
-				imageFormat = imageManager.EnsurePeriod(parameters.ImageFormat);
+				imageFormat = imageManager.EnsurePeriod(parameters.ImageFormat).ToLowerInvariant();
 				if (imageManager.FindSaverPlugin(imageFormat) == null) {
 					throw new ArgumentException("Unknown image format \"" + parameters.ImageFormat + "\".");
 				}
@@ -162,17 +162,18 @@ namespace Ravioli.AppShared
 		}
 
 		/// <summary>
-		/// Checks a sound format and gives it its period.
+		/// Checks a sound format and gives the export format's extension.
 		/// </summary>
 		private static string GetSoundFormat(string format, SoundPluginManager soundManager)
 		{
 			if (format.Length == 0) {
 				return string.Empty;
 			}
-			if (soundManager.FindExportFormat(soundManager.EnsurePeriod(format)) == null) {
+			SoundExportFormat exportFormat = soundManager.FindExportFormat(soundManager.EnsurePeriod(format));
+			if (exportFormat == null) {
 				throw new ArgumentException("Unknown sound format \"" + format + "\".");
 			}
-			return soundManager.EnsurePeriod(format);
+			return exportFormat.Extension;
 		}
 
 		/// <summary>
