@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Reflection;
 using System.Windows.Forms;
 
 namespace Ravioli.AppShared.Forms
@@ -22,8 +21,7 @@ namespace Ravioli.AppShared.Forms
 		{
 			InitializeComponent();
 
-			AssemblyName program = Assembly.GetEntryAssembly().GetName();
-			lblProgram.Text = program.Name + " v" + program.Version.ToString(2);
+			lblProgram.Text = Application.ProductName + " v" + Application.ProductVersion;
 		}
 
 		/// <summary>
