@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 
 using Ravioli.AppShared;
@@ -36,6 +38,16 @@ namespace Ravioli.Tests
 			string output;
 			Assert.Equal(0, TestFiles.Run(Gui, folder, out output, "game/game.exe", "out", "/e", "/at:PAK game", "/rd:game"));
 			Assert.True(File.Exists(Path.Combine(folder, "out", "a.txt")));
+		}
+
+		[Fact]
+		public void StartUpTakesFewerRootDirsThanInputFiles()
+		{
+			ExtractorParameters parameters = new ExtractorParameters { InputFiles = "a.exe;b.exe", OutputDir = "out", RootDirs = "game" };
+			Type type = Type.GetType("Ravioli.Extractor.frmMain, RavioliExtractor", true);
+			using (Form form = (Form)Activator.CreateInstance(type)) {
+				type.GetProperty("StartupParameters", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, parameters);
+			}
 		}
 
 		[Fact]

@@ -1101,8 +1101,8 @@ namespace Ravioli.Extractor
 				chkAllowScanning.Checked = value.AllowScanning;
 
 				// Root directories given at startup pre-fill the cache, so batch runs need no
-				// prompt. Input file i is paired with root directory i, so the parsed root list
-				// must have at least as many entries as the file list.
+				// prompt. Input file i is paired with root directory i; a file without one is
+				// prompted for.
 				if ((value.InputFiles.Length > 0)
 					&& (value.RootDirs.Length > 0))
 				{
@@ -1110,7 +1110,7 @@ namespace Ravioli.Extractor
 					string[] rootdirs = value.GetParsedRootDirs();
 					InputFileInfoCache cache = new InputFileInfoCache();
 
-					for (int i = 0; (i < inputfiles.Length); ++i)
+					for (int i = 0; (i < inputfiles.Length) && (i < rootdirs.Length); ++i)
 					{
 						InputFileInfo item = new InputFileInfo(inputfiles[i]);
 						item.RootDirectory = rootdirs[i];

@@ -62,9 +62,8 @@ namespace Ravioli.Scanner
 
 			// Scan file or load scan results
 			ScanResults results;
-			// The extension check is case-sensitive, so "x.RSR" is scanned as raw data instead of
-			// being loaded.
-			if (Path.GetExtension(fileName) != ".rsr") {
+			// The extension check ignores case, so "x.RSR" is loaded too.
+			if (String.Compare(Path.GetExtension(fileName), ".rsr", true) != 0) {
 				// The input file is not a scan results file, so we scan it now
 				ScanPluginManager manager = new ScanPluginManager();
 				manager.EnumeratePlugins();
