@@ -16,11 +16,11 @@ namespace Ravioli.Extractor
         public static string GetLogoText()
         {
             // This reads the version of the assembly that contains this class, which is not
-            // necessarily the entry assembly despite the variable name.
-            Assembly entryAssembly = Assembly.GetExecutingAssembly();
-            Version entryVersion = entryAssembly.GetName().Version;
+            // necessarily the entry assembly.
+            Assembly executingAssembly = Assembly.GetExecutingAssembly();
+            Version version = executingAssembly.GetName().Version;
             StringBuilder sb = new StringBuilder();
-            sb.AppendFormat("Ravioli Extractor v{0} by John Sample (c) 2007-2017", entryVersion.ToString(2));
+            sb.AppendFormat("Ravioli Extractor v{0} by John Sample (c) 2007-2017", version.ToString(2));
 
             return sb.ToString();
         }
