@@ -749,10 +749,8 @@ namespace Ravioli.Extractor
 			// extract and job values, and archive progress passes -1 for the scan value.
 			if ((jobScanProgressPercent >= 0))
 			{
-				int local_perc = jobScanProgressPercent;
-
-				scanProgressBar.Value = local_perc;
-				lblScanPercent.Text = local_perc + "%";
+				scanProgressBar.Value = jobScanProgressPercent;
+				lblScanPercent.Text = jobScanProgressPercent + "%";
 			}
 
 
