@@ -1625,8 +1625,6 @@ namespace Ravioli.Extractor
 					{
 						runner.RunCancelAsync();
 					}
-
-					runner.RunCancelAsync();
 				}
 
 				e.Cancel = true;
